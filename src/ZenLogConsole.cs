@@ -93,7 +93,7 @@ namespace DralaRia.Core
             // Checked before appending: the view follows new lines only if the caret was at or
             // near the end, so a user scrolled up is not pulled down.
             bool bottom=output.SelectionStart>=output.TextLength-2; 
-            Color levelColor=e.Level==ZenLogLevel.Error?ZenTheme.Danger:e.Level==ZenLogLevel.Warning?Color.FromArgb(255,190,70):e.Level==ZenLogLevel.Success?ZenTheme.Accent:e.Level==ZenLogLevel.Debug?ZenTheme.Muted:ZenTheme.Foreground;
+            Color levelColor=e.Level==ZenLogLevel.Error?ZenTheme.Danger:e.Level==ZenLogLevel.Warning?Color.FromArgb(255,190,70):e.Level==ZenLogLevel.Success?ZenTheme.Accent:e.Level==ZenLogLevel.Trace?ZenTheme.Muted:ZenTheme.Foreground;
             // The caret moves to the end so that each SelectionColor below applies to the text
             // about to be appended.
             output.SelectionStart=output.TextLength;output.SelectionLength=0;
