@@ -63,7 +63,7 @@ namespace DralaRia.Core
                 preview.AppendText(text+Environment.NewLine);
                 int length=preview.TextLength-start;
                 // Headings keep their own font, so no inline bold is applied to them.
-                if(length>0) { preview.Select(start,length); preview.SelectionColor=color; using(Font f=new Font("Segoe UI",size,style)) preview.SelectionFont=f; if(!inCode && !raw.StartsWith("#")) ApplyInlineBold(start,marked); if(inCode) preview.SelectionBackColor=Color.FromArgb(24,ZenTheme.Accent); }
+                if(length>0) { preview.Select(start,length); preview.SelectionColor=color; preview.SelectionFont=new Font("Segoe UI",size,style); if(!inCode && !raw.StartsWith("#")) ApplyInlineBold(start,marked); if(inCode) preview.SelectionBackColor=Color.FromArgb(24,ZenTheme.Accent); }
             }
             preview.Select(0,0);preview.SelectionColor=ZenTheme.Foreground;preview.ResumeLayout();
         }
@@ -79,7 +79,7 @@ namespace DralaRia.Core
                 // The offset still grows for empty matches, keeping later positions aligned.
                 if(length<=0) continue;
                 preview.Select(index,length);
-                using(Font f=new Font("Segoe UI",10F,FontStyle.Bold)) preview.SelectionFont=f;
+                preview.SelectionFont=new Font("Segoe UI",10F,FontStyle.Bold);
                 preview.SelectionColor=ZenTheme.Foreground;
             }
         }
