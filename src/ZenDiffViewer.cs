@@ -55,7 +55,7 @@ namespace DralaRia.Core
 
             openLeft.Click += delegate { LoadFile(true); };
             openRight.Click += delegate { LoadFile(false); };
-            compare.Click += delegate { leftText = left.Text; rightText = right.Text; Compare(); };
+            compare.Click += delegate { Compare(); };
             // Edits only update the stored text; nothing is compared until Compare runs.
             left.TextChanged += delegate { leftText = left.Text; };
             right.TextChanged += delegate { rightText = right.Text; };
@@ -67,8 +67,10 @@ namespace DralaRia.Core
         {
             // Returns without work when the editors do not exist yet.
             if (left == null || right == null) return;
-            // The editor contents are what get compared, so text typed by hand is included.
-            leftText = left.Text; rightText = right.Text;
+            // The stored texts are compared; text typed by hand reaches them through TextChanged.
+            // The rows written below fire TextChanged too, so the texts are put back afterwards and
+            // comparing again gives the same result.
+            string before = leftText, after = rightText;
             // CRLF is folded to LF before splitting, so line endings alone never count as a
             // change. An empty text still yields one empty line.
             var a = leftText.Replace("\r\n", "\n").Split('\n');
@@ -84,6 +86,7 @@ namespace DralaRia.Core
                 if (r.Kind == Kind.Added) added++; else if (r.Kind == Kind.Removed) removed++; else unchanged++;
             }
             left.ResumeLayout(); right.ResumeLayout();
+            leftText = before; rightText = after;
             summary.Text = string.Format("+{0} addeds     −{1} removeds     ={2} equals", added, removed, unchanged);
             // The handler is copied to a local so an unsubscribe between the check and the call
             // cannot leave a null delegate.
@@ -144,7 +147,7 @@ namespace DralaRia.Core
         {
             // Read errors from File.ReadAllText are not caught here.
             using (var open = new OpenFileDialog { Filter = "Text|*.txt;*.cs;*.json;*.xml;*.md;*.log|All Files|*.*" })
-                if (open.ShowDialog(FindForm()) == DialogResult.OK) { if (isLeft) left.Text = File.ReadAllText(open.FileName); else right.Text = File.ReadAllText(open.FileName); leftText = left.Text; rightText = right.Text; Compare(); }
+                if (open.ShowDialog(FindForm()) == DialogResult.OK) { if (isLeft) left.Text = File.ReadAllText(open.FileName); else right.Text = File.ReadAllText(open.FileName); Compare(); }
         }
         private static Button MakeButton(string text, int width)
         {
