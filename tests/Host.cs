@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -25,16 +26,22 @@ namespace DralaRia.Core.Tests
         }
 
         /// <summary>
-        /// The first child control of type T, searched depth first.
+        /// Every child control of type T, depth first, in the order they were added.
         /// </summary>
-        public static T Find<T>(Control parent) where T : Control
+        public static List<T> All<T>(Control parent) where T : Control
         {
+            List<T> found = new List<T>();
             foreach (Control child in parent.Controls)
             {
-                T found = child as T ?? Find<T>(child);
-                if (found != null) return found;
+                if (child is T) found.Add((T)child);
+                found.AddRange(All<T>(child));
             }
-            return null;
+            return found;
+        }
+
+        public static T Find<T>(Control parent) where T : Control
+        {
+            return All<T>(parent)[0];
         }
 
         /// <summary>
