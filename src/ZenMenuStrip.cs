@@ -16,7 +16,6 @@ namespace DralaRia.Core
             this.ForeColor = ZenTheme.Foreground;
             this.Font = ZenTheme.DefaultFont;
             GripStyle = ToolStripGripStyle.Hidden;
-            this.RenderMode=ToolStripRenderMode.Professional;
         }
     }
 }
