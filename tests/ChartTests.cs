@@ -21,12 +21,8 @@ namespace DralaRia.Core.Tests
                 {
                     chart.ChartType = type;
                     // Each type draws the first series in SeriesColor.
-                    using (Bitmap image = Host.Render(chart.InnerChart))
-                    {
-                        int painted = 0;
-                        for (int x = 0; x < image.Width; x++) for (int y = 0; y < image.Height; y++) if (image.GetPixel(x, y).ToArgb() == chart.SeriesColor.ToArgb()) painted++;
-                        Assert.True(painted > 20, type + " drew " + painted + " pixels of the series colour");
-                    }
+                    int painted = Host.Count(chart.InnerChart, chart.SeriesColor);
+                    Assert.True(painted > 20, type + " drew " + painted + " pixels of the series colour");
                 }
             }
         }

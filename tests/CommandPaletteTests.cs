@@ -17,16 +17,17 @@ namespace DralaRia.Core.Tests
                 List<string> ran = new List<string>();
                 ZenCommandEventArgs executed = null;
                 palette.CommandExecuted += (s, e) => executed = e;
-                palette.AddCommand("Reopen Closed Tab", () => ran.Add("reopen"));
+                palette.AddCommand("Close and Reopen", () => ran.Add("reopen"));
                 palette.AddCommand("Save File", "Ctrl+S", () => ran.Add("save"));
                 palette.AddCommand("Open File", "Ctrl+O", () => ran.Add("open"));
                 Assert.Throws<ArgumentException>(() => palette.AddCommand(" ", () => { }));
                 TextBox search = Host.Find<TextBox>(palette);
                 ListBox results = Host.Find<ListBox>(palette);
 
-                // A name starting with the text ranks before one holding it later on.
+                // A name starting with the text ranks before one holding it later on, whatever the
+                // alphabet says.
                 search.Text = "OPEN";
-                Assert.Equal(new[] { "Open File     Ctrl+O", "Reopen Closed Tab" }, results.Items.Cast<string>().ToArray());
+                Assert.Equal(new[] { "Open File     Ctrl+O", "Close and Reopen" }, results.Items.Cast<string>().ToArray());
                 Host.Key(search, Keys.Enter);
                 Assert.Equal(new[] { "open" }, ran);
                 Assert.Equal("Ctrl+O", executed.Shortcut);

@@ -33,6 +33,7 @@ namespace DralaRia.Core.Tests
         public void ParsesMovesIntoLayersAndDrawsThem()
         {
             ZenGCodePreview preview = new ZenGCodePreview();
+            preview.LoadError += (s, e) => Assert.Fail(e.Message);
             using (Host.Show(preview))
             {
                 preview.LoadGCode(Host.TempFile(".gcode", Print));
@@ -43,13 +44,13 @@ namespace DralaRia.Core.Tests
                 Assert.Equal("Layer 2/2   •   4 moves   •   X 0.0–10.0 mm   Y 0.0–10.0 mm", info.Text);
 
                 Control surface = preview.Controls[0];
-                Bitmap full = Host.Render(surface);
+                byte[] full = Host.Snapshot(surface);
                 Host.Find<TrackBar>(preview).Value = 0;
                 Assert.Equal(0, preview.CurrentLayer);
                 Assert.StartsWith("Layer 1/2   •   2 moves", info.Text);
                 Host.Find<TrackBar>(preview).Value = 1;
                 preview.IsometricView = true;
-                Assert.NotEqual(ImageBytes(full), ImageBytes(Host.Render(surface)));
+                Assert.NotEqual(full, Host.Snapshot(surface));
             }
         }
 
@@ -65,9 +66,9 @@ namespace DralaRia.Core.Tests
                 // E falling (a retract) or absent is travel, drawn dashed and muted.
                 preview.LoadGCode(Host.TempFile(".gcode", "G1 X5 Y5 E2\nG1 X9 Y1 E1\nG0 X0 Y0\n"));
                 int extruding = AccentPixels(surface);
-                byte[] withTravel = ImageBytes(Host.Render(surface));
+                byte[] withTravel = Host.Snapshot(surface);
                 preview.ShowTravel = false;
-                Assert.NotEqual(withTravel, ImageBytes(Host.Render(surface)));
+                Assert.NotEqual(withTravel, Host.Snapshot(surface));
                 Assert.True(extruding > 10);
                 Assert.Equal(extruding, AccentPixels(surface));
                 preview.LoadGCode(Host.TempFile(".gcode", "G1 X5 Y5\nG0 X1 Y1\n"));
@@ -77,11 +78,6 @@ namespace DralaRia.Core.Tests
                 Assert.Equal("Any move G0/G1 with X/Y was found.", message);
                 Assert.Equal(0, preview.LayerCount);
             }
-        }
-
-        private static byte[] ImageBytes(Bitmap image)
-        {
-            using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) { image.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp); return stream.ToArray(); }
         }
     }
 }

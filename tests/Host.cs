@@ -70,6 +70,29 @@ namespace DralaRia.Core.Tests
         }
 
         /// <summary>
+        /// How many pixels of the control's drawing are exactly the colour.
+        /// </summary>
+        public static int Count(Control control, Color color)
+        {
+            int count = 0;
+            using (Bitmap image = Render(control))
+                for (int x = 0; x < image.Width; x++) for (int y = 0; y < image.Height; y++) if (image.GetPixel(x, y).ToArgb() == color.ToArgb()) count++;
+            return count;
+        }
+
+        /// <summary>
+        /// The control's drawing as bytes, for telling whether two drawings are the same.
+        /// </summary>
+        public static byte[] Snapshot(Control control)
+        {
+            using (Bitmap image = Render(control)) using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
         /// The row of column x whose pixel is nearest to the colour.
         /// </summary>
         public static int NearestRow(Bitmap bitmap, int x, Color color)

@@ -25,15 +25,11 @@ namespace DralaRia.Core.Tests
             return stream.ToArray();
         }
 
-        private static byte[] Image(Control viewport)
-        {
-            using (Bitmap image = Host.Render(viewport)) using (MemoryStream stream = new MemoryStream()) { image.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp); return stream.ToArray(); }
-        }
-
         [Fact]
         public void LoadsAModelAndOrbitsZoomsAndResets()
         {
             ZenModelViewer viewer = new ZenModelViewer();
+            viewer.ModelError += (s, e) => Assert.Fail(e.Message);
             using (Host.Show(viewer))
             {
                 int loaded = 0;
@@ -45,29 +41,26 @@ namespace DralaRia.Core.Tests
 
                 Control viewport = viewer.Controls[0];
                 viewer.Wireframe = true;
-                int wire = 0;
-                using (Bitmap image = Host.Render(viewport))
-                    for (int x = 0; x < image.Width; x++) for (int y = 0; y < image.Height; y++) if (image.GetPixel(x, y).ToArgb() == viewer.ModelColor.ToArgb()) wire++;
-                Assert.True(wire > 100);
+                Assert.True(Host.Count(viewport, viewer.ModelColor) > 100);
                 viewer.Wireframe = false;
 
-                byte[] start = Image(viewport);
+                byte[] start = Host.Snapshot(viewport);
                 Host.Mouse(viewport, "OnMouseWheel", 10, 10, MouseButtons.None, 120);
-                Assert.NotEqual(start, Image(viewport));
+                Assert.NotEqual(start, Host.Snapshot(viewport));
                 viewer.FitModel();
-                Assert.Equal(start, Image(viewport));
+                Assert.Equal(start, Host.Snapshot(viewport));
                 Host.Mouse(viewport, "OnMouseDown", 100, 100);
                 Host.Mouse(viewport, "OnMouseMove", 160, 130);
                 Host.Mouse(viewport, "OnMouseUp", 160, 130);
-                Assert.NotEqual(start, Image(viewport));
+                Assert.NotEqual(start, Host.Snapshot(viewport));
                 viewer.ResetView();
-                Assert.Equal(start, Image(viewport));
+                Assert.Equal(start, Host.Snapshot(viewport));
                 // A right drag pans, and panning outlives ResetView.
                 Host.Mouse(viewport, "OnMouseDown", 100, 100, MouseButtons.Right);
                 Host.Mouse(viewport, "OnMouseMove", 130, 100, MouseButtons.Right);
                 Host.Mouse(viewport, "OnMouseUp", 130, 100, MouseButtons.Right);
                 viewer.ResetView();
-                Assert.NotEqual(start, Image(viewport));
+                Assert.NotEqual(start, Host.Snapshot(viewport));
             }
         }
 

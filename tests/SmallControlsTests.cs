@@ -57,15 +57,14 @@ namespace DralaRia.Core.Tests
             Assert.Equal(new[] { 10, 36, 250, 8 }, new[] { spinner.Speed, rain.CellSize, rain.Speed, web.NodeCount });
             using (Host.Show(spinner))
             {
-                Func<byte[]> frame = () => { using (Bitmap b = Host.Render(spinner)) using (MemoryStream m = new MemoryStream()) { b.Save(m, System.Drawing.Imaging.ImageFormat.Bmp); return m.ToArray(); } };
                 Action wait = () => { DateTime end = DateTime.Now.AddMilliseconds(300); while (DateTime.Now < end) Application.DoEvents(); };
-                byte[] first = frame();
+                byte[] first = Host.Snapshot(spinner);
                 wait();
-                Assert.NotEqual(first, frame());
+                Assert.NotEqual(first, Host.Snapshot(spinner));
                 spinner.Spinning = false;
-                byte[] stopped = frame();
+                byte[] stopped = Host.Snapshot(spinner);
                 wait();
-                Assert.Equal(stopped, frame());
+                Assert.Equal(stopped, Host.Snapshot(spinner));
             }
             rain.Running = false;
             Assert.False(rain.Running);

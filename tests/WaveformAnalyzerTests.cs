@@ -58,6 +58,8 @@ namespace DralaRia.Core.Tests
         public void ReadsAWaveDrawsItsPeaksAndSeeksOnClick()
         {
             ZenWaveformAnalyzer analyzer = new ZenWaveformAnalyzer();
+            // Without a handler a load error opens a dialog, which would wait for a click.
+            analyzer.LoadError += (s, e) => Assert.Fail(e.Message);
             using (Host.Show(analyzer))
             {
                 // Stereo 16-bit, one second at 16384 Hz, after an odd-sized chunk and its pad byte.
@@ -84,6 +86,8 @@ namespace DralaRia.Core.Tests
         public void EverySampleFormatDrawsTheSameScale()
         {
             ZenWaveformAnalyzer analyzer = new ZenWaveformAnalyzer();
+            // Without a handler a load error opens a dialog, which would wait for a click.
+            analyzer.LoadError += (s, e) => Assert.Fail(e.Message);
             using (Host.Show(analyzer))
             {
                 analyzer.LoadWave(Host.TempFile(".wav", Wave(1, 1, 16384, 16, Samples(16384, up => BitConverter.GetBytes((short)(up ? 16384 : -16384))))));
