@@ -58,8 +58,9 @@ namespace DralaRia.Core
             try { ReadWave(path); cursor = 0; status.Text = Path.GetFileName(path) + "   •   " + sampleRate.ToString("N0") + " Hz   •   " + channels + " ch   •   " + TimeSpan.FromSeconds(duration).ToString(@"mm\:ss"); surface.Invalidate(); }
             catch (Exception ex)
             {
-                // Clearing the peaks makes the surface fall back to its placeholder.
-                minimum = maximum = new float[0];
+                // Clearing the peaks makes the surface fall back to its placeholder, and clearing
+                // the duration stops clicks from seeking into the previous file.
+                minimum = maximum = new float[0]; duration = cursor = 0; sampleRate = channels = 0;
                 status.Text = "Wasn't possible open WAV file"; surface.Invalidate();
                 EventHandler<ZenWaveformErrorEventArgs> err = LoadError;
                 // Without a LoadError subscriber the message goes to a dialog, so errors are never

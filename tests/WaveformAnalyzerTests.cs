@@ -136,6 +136,17 @@ namespace DralaRia.Core.Tests
                 analyzer.LoadWave(Host.TempFile(".wav", c.Value));
                 Assert.Equal(c.Key, message);
             }
+
+            // A failed load leaves nothing of the previous file: no duration, and clicks don't seek.
+            using (Host.Show(analyzer))
+            {
+                analyzer.LoadWave(Host.TempFile(".wav", valid));
+                analyzer.LoadWave(Host.TempFile(".wav", notWave));
+                bool seeked = false;
+                analyzer.SeekRequested += (s, e) => seeked = true;
+                Host.Mouse(analyzer.Controls[0], "OnMouseDown", 10, 10);
+                Assert.Equal(new object[] { 0.0, 0, 0, false }, new object[] { analyzer.DurationSeconds, analyzer.SampleRate, analyzer.Channels, seeked });
+            }
         }
     }
 }
