@@ -145,9 +145,15 @@ namespace DralaRia.Core
         }
         private void LoadFile(bool isLeft)
         {
-            // Read errors from File.ReadAllText are not caught here.
+            // A file that can't be read, such as one locked by another program, is reported in a
+            // dialog and leaves both texts as they were.
             using (var open = new OpenFileDialog { Filter = "Text|*.txt;*.cs;*.json;*.xml;*.md;*.log|All Files|*.*" })
-                if (open.ShowDialog(FindForm()) == DialogResult.OK) { if (isLeft) left.Text = File.ReadAllText(open.FileName); else right.Text = File.ReadAllText(open.FileName); Compare(); }
+                if (open.ShowDialog(FindForm()) == DialogResult.OK)
+                {
+                    try { if (isLeft) left.Text = File.ReadAllText(open.FileName); else right.Text = File.ReadAllText(open.FileName); }
+                    catch (Exception ex) { MessageBox.Show(FindForm(), ex.Message, "ZenDiffViewer", MessageBoxButtons.OK, MessageBoxIcon.Warning); return; }
+                    Compare();
+                }
         }
         private static Button MakeButton(string text, int width)
         {

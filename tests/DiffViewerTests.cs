@@ -25,6 +25,10 @@ namespace DralaRia.Core.Tests
                 Assert.Equal(ZenTheme.Accent.ToArgb(), right.SelectionColor.ToArgb());
                 left.Select(left.Text.IndexOf('b'), 1);
                 Assert.Equal(ZenTheme.Danger.ToArgb(), left.SelectionColor.ToArgb());
+                // The texts read back as given, and comparing again gives the same totals.
+                Assert.Equal("a\nx\nc\nd", viewer.RightText);
+                viewer.Compare();
+                Assert.Equal(new[] { 2, 1, 2 }, new[] { totals.Added, totals.Removed, totals.Unchanged });
 
                 viewer.LeftText = "one";
                 viewer.RightText = "one";
