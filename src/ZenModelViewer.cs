@@ -656,16 +656,18 @@ namespace DralaRia.Core
             {
                 Mesh mesh = new Mesh();
                 List<string> tokens = new List<string>();
+                HashSet<int> lineStarts = new HashSet<int>();
                 foreach (string line in File.ReadAllLines(path))
                 {
                     string trimmed = line.Trim();
                     if (trimmed.Length == 0 || trimmed.StartsWith("#")) continue;
+                    lineStarts.Add(tokens.Count);
                     tokens.AddRange(trimmed.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
                 }
                 int offset = 0;
                 // The OFF header keyword must be the first token after comments are removed.
                 // Because all lines are flattened into one token stream, line breaks in the file
-                // do not matter.
+                // do not matter, except that the rest of a face's line is skipped.
                 if (tokens.Count == 0 || tokens[offset++] != "OFF") throw new InvalidDataException("OFF Header is invalid.");
                 if (tokens.Count < offset + 3) throw new InvalidDataException("OFF Header is incompleted.");
                 int vertexCount = int.Parse(tokens[offset++], CultureInfo.InvariantCulture);
@@ -678,6 +680,8 @@ namespace DralaRia.Core
                     int n = int.Parse(tokens[offset++], CultureInfo.InvariantCulture);
                     List<int> face = new List<int>();
                     for (int j = 0; j < n; j++) face.Add(int.Parse(tokens[offset++], CultureInfo.InvariantCulture));
+                    // A face line may end with colour values; they are skipped up to the next line.
+                    while (offset < tokens.Count && !lineStarts.Contains(offset)) offset++;
                     Triangulate(mesh, face);
                 }
                 return mesh;

@@ -81,6 +81,9 @@ namespace DralaRia.Core.Tests
             Assert.Equal(3, viewer.TriangleCount);
             viewer.LoadModel(Host.TempFile(".off", "OFF\n# comment\n4 1 0\n0 0 0 1 0 0\n1 1 0 0 1 1\n4 0 1 2 3\n"));
             Assert.Equal(2, viewer.TriangleCount);
+            // Colour values after a face's indices belong to that face alone.
+            viewer.LoadModel(Host.TempFile(".off", "OFF\n4 2 0\n0 0 0\n1 0 0\n1 1 0\n0 1 1\n3 0 1 2 255 0 0\n3 0 2 3 0.5 0.5 0.5 1\n"));
+            Assert.Equal(2, viewer.TriangleCount);
         }
 
         [Fact]
