@@ -54,6 +54,8 @@ namespace DralaRia.Core.Tests
             Assert.Equal(2, csv.Rows.Count);
             Assert.Equal("say \"hi\"", csv.Rows[0][1]);
             Assert.Equal(DBNull.Value, csv.Rows[1][1]);
+            // An empty field is missing, as a field past the end of a short row is.
+            Assert.Equal(DBNull.Value, Read(".csv", "a,b,c\n1,,3\n").Rows[0][1]);
             DataTable semicolons = Read(".csv", "a;b\n1;2\n");
             Assert.Equal("2", semicolons.Rows[0]["b"]);
             DataTable tabs = Read(".tsv", "a\tb;c\n1\t2,3\n");
