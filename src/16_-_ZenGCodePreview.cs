@@ -41,10 +41,10 @@ namespace DralaRia.Core
         [Category("DralaRia GCode"),DefaultValue(false)]
         public bool IsometricView {get{return isometric;}set{isometric=value;view.Invalidate();}}
         /// <summary>
-        /// Assumes the last segment holds the highest layer, which is true only when Z rises
-        /// through the file.
+        /// The highest layer of any segment, so a file that ends lower, such as after a park
+        /// move, still counts its top layers.
         /// </summary>
-        [Browsable(false)] public int LayerCount {get{return segments.Count==0?0:segments[segments.Count-1].Layer+1;}}
+        [Browsable(false)] public int LayerCount {get{int count=0;foreach(var s in segments)count=Math.Max(count,s.Layer+1);return count;}}
         [Browsable(false)] public int CurrentLayer {get{return layer;}}
         public event EventHandler<ZenGCodeErrorEventArgs> LoadError;
         public ZenGCodePreview(){
@@ -84,7 +84,7 @@ namespace DralaRia.Core
                 // Starts on the top layer so that the whole print is visible after loading; the
                 // view zoom and pan are reset.
                 layerSlider.Maximum=Math.Max(0,LayerCount-1);layer=layerSlider.Maximum;layerSlider.Value=layer;zoom=1;panX=panY=0;UpdateInfo();view.Invalidate();
-            }catch(Exception ex){segments.Clear();view.Invalidate();var h=LoadError;if(h!=null)h(this,new ZenGCodeErrorEventArgs(ex.Message));else MessageBox.Show(FindForm(),ex.Message,"ZenGCodePreview",MessageBoxButtons.OK,MessageBoxIcon.Warning);}
+            }catch(Exception ex){segments.Clear();layerSlider.Maximum=0;layer=-1;UpdateInfo();view.Invalidate();var h=LoadError;if(h!=null)h(this,new ZenGCodeErrorEventArgs(ex.Message));else MessageBox.Show(FindForm(),ex.Message,"ZenGCodePreview",MessageBoxButtons.OK,MessageBoxIcon.Warning);}
         }
         private void OpenFile(){using(var dialog=new OpenFileDialog{Filter="G-code|*.gcode;*.gco;*.gc|All|*.*",CheckFileExists=true})if(dialog.ShowDialog(FindForm())==DialogResult.OK)LoadGCode(dialog.FileName);}
         private void UpdateInfo(){if(segments.Count==0){info.Text="Open .gcode, .gco ou .gc";return;}int count=0;foreach(var s in segments)if(s.Layer<=layer)count++;info.Text=string.Format(CultureInfo.InvariantCulture,"Layer {0}/{1}   •   {2:N0} moves   •   X {3:0.0}–{4:0.0} mm   Y {5:0.0}–{6:0.0} mm",layer+1,LayerCount,count,minX,maxX,minY,maxY);}
