@@ -339,7 +339,9 @@ namespace DralaRia.Core
                 ((dynamic)player).settings.autoStart = false;
                 ((dynamic)player).settings.volume = volumeBar.Value;
                 initialized = true;
-                titleLabel.Text = "Any media selected";
+                // A new player after the host window was recreated gets the open file back.
+                if (!string.IsNullOrEmpty(mediaFile)) ((dynamic)player).URL = mediaFile;
+                titleLabel.Text = string.IsNullOrEmpty(mediaFile) ? "Any media selected" : Path.GetFileName(mediaFile);
             }
             catch (Exception ex)
             {
