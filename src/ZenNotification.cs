@@ -18,7 +18,7 @@ namespace DralaRia.Core
         public ZenNotification(){Height=44;MinimumSize=new Size(120,36);BackColor=ZenTheme.Surface;Padding=new Padding(0);
             stripe=new Panel{Dock=DockStyle.Left,Width=4};
             closeButton=new Button{Dock=DockStyle.Right,Width=34,Text="×",FlatStyle=FlatStyle.Flat,BackColor=ZenTheme.Surface,ForeColor=ZenTheme.Muted,Font=new Font("Segoe UI",12F),Cursor=Cursors.Hand};closeButton.FlatAppearance.BorderSize=0;
-            messageLabel=new Label{Dock=DockStyle.Fill,TextAlign=System.Drawing.ContentAlignment.MiddleLeft,Padding=new Padding(12,0,6,0),ForeColor=ZenTheme.Foreground,Font=ZenTheme.DefaultFont,AutoEllipsis=true};
+            messageLabel=new Label{Dock=DockStyle.Fill,TextAlign=ContentAlignment.MiddleLeft,Padding=new Padding(12,0,6,0),ForeColor=ZenTheme.Foreground,Font=ZenTheme.DefaultFont,AutoEllipsis=true};
             // Docking goes from the last added control to the first: stripe left, button right,
             // and the label fills the rest.
             Controls.Add(messageLabel);Controls.Add(closeButton);Controls.Add(stripe);closeButton.Click+=(s,e)=>{Visible=false;Dismissed?.Invoke(this,EventArgs.Empty);};ApplyType();}

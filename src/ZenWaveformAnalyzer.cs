@@ -40,13 +40,13 @@ namespace DralaRia.Core
         /// </summary>
         private float[] minimum = new float[0];
         private float[] maximum = new float[0];
-        private Color waveColor = DralaRia.Core.ZenTheme.Accent;
+        private Color waveColor = ZenTheme.Accent;
         public ZenWaveformAnalyzer()
         {
-            Size = new Size(720, 250); BackColor = DralaRia.Core.ZenTheme.Background;
-            Panel bar = new Panel { Dock = DockStyle.Top, Height = 38, BackColor = DralaRia.Core.ZenTheme.Surface };
-            open = new Button { Dock = DockStyle.Left, Width = 108, Text = "Open WAV…", FlatStyle = FlatStyle.Flat, BackColor = DralaRia.Core.ZenTheme.SurfaceRaised, ForeColor = DralaRia.Core.ZenTheme.Foreground };
-            status = new Label { Dock = DockStyle.Fill, Text = "Open a WAV PCM file or IEEE-float", ForeColor = DralaRia.Core.ZenTheme.Muted, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(10, 0, 0, 0) };
+            Size = new Size(720, 250); BackColor = ZenTheme.Background;
+            Panel bar = new Panel { Dock = DockStyle.Top, Height = 38, BackColor = ZenTheme.Surface };
+            open = new Button { Dock = DockStyle.Left, Width = 108, Text = "Open WAV…", FlatStyle = FlatStyle.Flat, BackColor = ZenTheme.SurfaceRaised, ForeColor = ZenTheme.Foreground };
+            status = new Label { Dock = DockStyle.Fill, Text = "Open a WAV PCM file or IEEE-float", ForeColor = ZenTheme.Muted, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(10, 0, 0, 0) };
             // Each Fill control is added before its docked sibling so the button and the bar claim
             // their edge first and the fill takes the rest.
             bar.Controls.Add(status); bar.Controls.Add(open); surface = new WaveSurface(this) { Dock = DockStyle.Fill, BackColor = Color.FromArgb(12, 16, 28) };
@@ -145,8 +145,8 @@ namespace DralaRia.Core
             protected override void OnPaint(PaintEventArgs e)
             {
                 base.OnPaint(e); Graphics g = e.Graphics; g.SmoothingMode = SmoothingMode.AntiAlias; g.Clear(BackColor);
-                if (owner.minimum.Length == 0) { TextRenderer.DrawText(g, "The wave form open here", Font, ClientRectangle, DralaRia.Core.ZenTheme.Muted, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter); return; }
-                float middle = Height / 2f; using (Pen grid = new Pen(Color.FromArgb(50, DralaRia.Core.ZenTheme.Muted))) g.DrawLine(grid, 0, middle, Width, middle);
+                if (owner.minimum.Length == 0) { TextRenderer.DrawText(g, "The wave form open here", Font, ClientRectangle, ZenTheme.Muted, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter); return; }
+                float middle = Height / 2f; using (Pen grid = new Pen(Color.FromArgb(50, ZenTheme.Muted))) g.DrawLine(grid, 0, middle, Width, middle);
                 // long keeps i*Width from overflowing. The 0.46 factor keeps full-scale peaks
                 // inside 92% of the height. With Height 200, amplitude 1 reaches y 8.
                 using (Pen wave = new Pen(owner.waveColor, 1)) for (int i = 0; i < owner.minimum.Length; i++) { int x = (int)((long)i * Width / owner.minimum.Length); float top = middle - owner.maximum[i] * (Height * .46f), bottom = middle - owner.minimum[i] * (Height * .46f); g.DrawLine(wave, x, top, x, bottom); }
