@@ -50,7 +50,8 @@ namespace DralaRia.Core
             left = MakeEditor(); right = MakeEditor();
             split.Panel1.Controls.Add(left); split.Panel2.Controls.Add(right);
             // The filled split is added before the top bar so the bar docks first and the split
-            // takes the remaining space; line 47 relies on the same order.
+            // takes the remaining space; the top bar adds its summary before its buttons for the
+            // same reason.
             Controls.Add(split); Controls.Add(top);
 
             openLeft.Click += delegate { LoadFile(true); };

@@ -403,7 +403,7 @@ namespace DralaRia.Core
                     {
                         ProjectedTriangle face = faces[i];
                         PointF[] points = new[] { face.A, face.B, face.C };
-                        if (!Visible(points)) continue;
+                        if (!IsOnScreen(points)) continue;
                         if (owner.wireframe)
                         {
                             using (Pen wire = new Pen(owner.modelColor, 1f)) g.DrawPolygon(wire, points);
@@ -421,7 +421,7 @@ namespace DralaRia.Core
             /// Bounding-box cull: triangles whose box lies completely outside the client area are
             /// skipped. Ones that only partly overlap are still drawn.
             /// </summary>
-            private bool Visible(PointF[] p)
+            private bool IsOnScreen(PointF[] p)
             {
                 RectangleF bounds = new RectangleF(Math.Min(p[0].X, Math.Min(p[1].X, p[2].X)), Math.Min(p[0].Y, Math.Min(p[1].Y, p[2].Y)),
                     Math.Max(p[0].X, Math.Max(p[1].X, p[2].X)) - Math.Min(p[0].X, Math.Min(p[1].X, p[2].X)),
